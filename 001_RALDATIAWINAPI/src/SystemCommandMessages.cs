@@ -1,0 +1,13 @@
+namespace RALDATIA.WINAPI
+{
+    public enum SystemCommandMessages
+    {
+        // Values for “wParam” to call for system menu
+        SC_SIZE = 0xF000,
+        SC_MOVE = 0xF010,
+        SC_MINIMIZE = 0xF020,
+        SC_MAXIMIZE = 0xF030,
+        SC_CLOSE = 0xF060,
+        SC_RESTORE = 0xF120
+    }
+}

@@ -1,0 +1,10 @@
+namespace RALDATIA.Remoting
+{
+    public interface IChannel
+    {
+        string Name { get; }
+        int Port { get; }
+        string Url { get; }
+        string Address { get; }
+    }
+}

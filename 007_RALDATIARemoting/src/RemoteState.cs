@@ -1,0 +1,9 @@
+namespace RALDATIA.Remoting
+{
+    public enum RemoteState
+    {
+        Stopped,
+        Disconnected,
+        Connected
+    }
+}
