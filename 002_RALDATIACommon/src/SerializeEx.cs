@@ -56,10 +56,8 @@ namespace RALDATIA.Common
             if (xmlSerialInfo != null)
             {
                 settings.Indent = xmlSerialInfo.Indent;
-                // The encoding in the options is ignored here; the system default ANSI code page
-                // is always used, so the declared encoding and the decoding in the return
-                // statement match.
-                settings.Encoding = Encoding.Default;
+                // The declared encoding and the decoding in the return statement match.
+                settings.Encoding = xmlSerialInfo.Encoding ?? Encoding.Default;
                 settings.OmitXmlDeclaration = xmlSerialInfo.OmitXmlDeclaration;
             }
 

@@ -1,4 +1,5 @@
 using System;
+using RALDATIA.WINAPI;
 
 namespace RALDATIA.Diagnostics
 {

@@ -305,11 +305,10 @@ namespace RALDATIA.Diagnostics
 
             // Concat logger name with program name (exe name)
             string exeName = Assembly.GetCallingAssembly().FullName.Split(',')[0];
-            // Strips only the first three characters of the nine-character prefix, so
-            // "RALDATIA.Tools" becomes "TENEX.Tools".
+            // Strips the "RALDATIA." prefix, so "RALDATIA.Tools" becomes "Tools".
             if (exeName.StartsWith("RALDATIA."))
             {
-                exeName = exeName.Substring(3);
+                exeName = exeName.Substring("RALDATIA.".Length);
             }
             // Spaces would break LOGGER_NAME_PATTERN.
             exeName = exeName.Replace(" ", "");

@@ -24,7 +24,7 @@ namespace RALDATIA.Remoting
             };
 
             IClientChannelSinkProvider clientSink
-                = new BinaryClientFormatterSinkProvider(propTable, null);
+                = new BinaryClientFormatterSinkProvider();
             var serverSink = new BinaryServerFormatterSinkProvider
             {
                 TypeFilterLevel = TypeFilterLevel.Full

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace RALDATIA.Common.Extensions
 {
@@ -40,7 +41,7 @@ namespace RALDATIA.Common.Extensions
         public static string ReplacePlaceholder(this string source, string name, object value)
         {
             // Placeholder match ignores case, so "{Name}" and "{name}" are both replaced.
-            return source.Replace("{" + name + "}", value.ToString(), StringComparison.CurrentCultureIgnoreCase);
+            return Regex.Replace(source, Regex.Escape("{" + name + "}"), match => value.ToString(), RegexOptions.IgnoreCase);
         }
     }
 }
