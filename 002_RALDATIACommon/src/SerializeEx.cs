@@ -90,8 +90,9 @@ namespace RALDATIA.Common
                 }
 
                 // The stream is read only after the writer is disposed, which flushes the buffered
-                // output.
-                return settings.Encoding.GetString(memoryStream.ToArray());
+                // output. The byte order mark that the writer puts first for an encoding with a preamble
+                // (Mono's default encoding has one) is left out of the string, so Deserialize reads it.
+                return settings.Encoding.GetString(memoryStream.ToArray()).TrimStart('\uFEFF');
             }
         }
 
