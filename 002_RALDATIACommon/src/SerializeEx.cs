@@ -56,7 +56,8 @@ namespace RALDATIA.Common
             if (xmlSerialInfo != null)
             {
                 settings.Indent = xmlSerialInfo.Indent;
-                // The declared encoding and the decoding in the return statement match.
+                // The encoding of the options, else the default; the declared encoding and the
+                // decoding in the return statement match.
                 settings.Encoding = xmlSerialInfo.Encoding ?? Encoding.Default;
                 settings.OmitXmlDeclaration = xmlSerialInfo.OmitXmlDeclaration;
             }
