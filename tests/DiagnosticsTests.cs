@@ -192,5 +192,22 @@ namespace RALDATIA.Tests
                 Trace.Listeners.Remove(listener);
             }
         }
+
+        [Fact]
+        public void DebugViewFindsNoViewerAndDropsTheTrace()
+        {
+            try
+            {
+                Assert.True(DebugView.Init());
+                Assert.IsType<DebugViewListener>(Trace.Listeners[0]);
+                Assert.False(DebugView.IsStarted);
+                Trace.WriteLine("to no viewer");
+                DebugView.ClearScreen();
+            }
+            finally
+            {
+                BaseTrace.Release();
+            }
+        }
     }
 }

@@ -9,5 +9,8 @@ namespace RALDATIA.WINAPI
     {
         [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
         public static extern void OutputDebugString(string lpOutputString);
+
+        [DllImport("kernel32.dll")]
+        public static extern uint GetCurrentThreadId();
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using RALDATIA.WinApi;
+using RALDATIA.WINAPI;
 
 namespace RALDATIA.WinForm
 {
