@@ -31,6 +31,8 @@ int32_t MoveWindow(HWND window, int32_t left, int32_t top, int32_t width, int32_
 
 int32_t PostMessage(HWND window, int32_t message, intptr_t wParam, intptr_t lParam) { return 0; }
 
+intptr_t SendMessage(HWND window, int32_t message, int32_t wParam, const int32_t *lParam) { return 0; }
+
 static intptr_t lastHook;
 
 HHOOK SetWindowsHookEx(int32_t hookId, HOOKPROC proc, void *module, uint32_t threadId)

@@ -26,6 +26,9 @@ namespace RALDATIA.WINAPI
         public static extern bool MoveWindow(IntPtr hWnd, int left, int top, int width, int height, bool repaint);
 
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        public static extern IntPtr SendMessage(IntPtr hWnd, int msg, int wParam, int[] lParam);
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
         public static extern bool PostMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
         [DllImport("user32.dll", SetLastError = true)]

@@ -6,7 +6,7 @@ namespace LogViewer
     using System.Drawing;
     using System.Windows.Forms;
 
-    using FW.WinApi;
+    using RALDATIA.WINAPI;
     using RALDATIA.WinForm;
 
     #endregion Using
