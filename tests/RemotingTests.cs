@@ -156,6 +156,9 @@ namespace RALDATIA.Tests
             Assert.Equal(56789, channel.Port);
             Assert.Equal("tcp://localhost:56789/TestServer", channel.ToString());
 
+            Assert.Equal("192.168.1.10", Channel.FromUrl(new Channel("S", "192.168.1.10", 9000).Url).Address);
+            Assert.Equal("server.example.com", Channel.FromUrl("tcp://server.example.com:9000/S").Address);
+
             Assert.Null(Channel.FromUrl("localhost:56789/TestServer"));
         }
 

@@ -19,7 +19,7 @@ namespace RALDATIA.Remoting
 
         public static Channel FromUrl(string url)
         {
-            var regex = new Regex(@"^(?<protocol>\w+)://(?<address>\w+):(?<port>\w+)/(?<name>\w+)");
+            var regex = new Regex(@"^(?<protocol>\w+)://(?<address>[\w.-]+):(?<port>\w+)/(?<name>\w+)");
             var match = regex.Match(url);
             if (!match.Success) return null;
 

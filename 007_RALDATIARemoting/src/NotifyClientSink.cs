@@ -96,7 +96,11 @@ namespace RALDATIA.Remoting
 
         public virtual void ShutDown()
         {
-            var clients = new List<Guid>(_clients.Keys);
+            List<Guid> clients;
+            lock (_lockNotifyClients)
+            {
+                clients = new List<Guid>(_clients.Keys);
+            }
 
             clients.ForEach(Disconnect);
             Dispose();
@@ -126,7 +130,10 @@ namespace RALDATIA.Remoting
 
         public void Disconnect(Guid clientID)
         {
-            RemoveClient(clientID);
+            lock (_lockNotifyClients)
+            {
+                RemoveClient(clientID);
+            }
             _logger.Info($"Client [{clientID:D}] disconnect");
 
             var thread = new Thread(ThreadMethodClientDisconnect);

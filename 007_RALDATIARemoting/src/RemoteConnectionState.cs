@@ -42,7 +42,7 @@ namespace RALDATIA.Remoting
                 }
                 else
                 {
-                    var ping = new Ping();
+                    using var ping = new Ping();
                     var iPAddresses = new List<IPAddress>(Dns.GetHostAddresses(hostName));
                     try
                     {
@@ -51,7 +51,8 @@ namespace RALDATIA.Remoting
                     }
                     catch
                     {
-                        _ipAddress = IPAddress.Parse(hostName);
+                        // No address answers the ping: the first one the name resolves to.
+                        _ipAddress = iPAddresses.First();
                     }
                 }
                 _port = port;

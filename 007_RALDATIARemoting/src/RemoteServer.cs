@@ -42,6 +42,7 @@ namespace RALDATIA.Remoting
             {
                 _workingThread?.Stop();
             }
+            ClientSink.SinkCreated -= OnSinkCreated;
         }
 
         private void OnSinkCreated(object sender, EventArgs e)
