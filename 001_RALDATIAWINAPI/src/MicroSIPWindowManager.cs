@@ -204,10 +204,10 @@ public class MicroSIPWindowManager
 
                 RECT rc = new();
                 User32.GetWindowRect(remoteWindow.VideoHwnd, ref rc);
-                // This compares the relative offsets with absolute screen coordinates. Unless the
-                // relative window is at (0,0), needChangePosition stays true and the window is
-                // re-placed on every pass.
-                bool needChangePosition = winState.X != rc.Location.x || winState.Y != rc.Location.y || winState.Width != rc.Width || winState.Height != rc.Height;
+                // X and Y are offsets from the relative window's corner, as SetRemoteWindowPos places them.
+                RECT relativeRc = new();
+                User32.GetWindowRect(GetRelativeWindowHwnd(), ref relativeRc);
+                bool needChangePosition = winState.X != rc.Location.x - relativeRc.left || winState.Y != rc.Location.y - relativeRc.top || winState.Width != rc.Width || winState.Height != rc.Height;
 
                 // winState still holds the old Window when line 234 ran, so the foreground check
                 // uses the handle from the previous state.

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
-using System.Windows.Shapes;
 
 namespace RALDATIA.WINAPI
 {
@@ -17,7 +16,7 @@ namespace RALDATIA.WINAPI
             [MarshalAs(UnmanagedType.IUnknown)] object pUnk,  //ptr to IUnknown intf of object to be drawn 
             [MarshalAs(UnmanagedType.U4)] DVASPECT dwAspect,  // aspect of the object to be drawn 
             IntPtr hdcDraw,  // handle of device context to draw into 
-            [In] ref Rectangle lprcBounds); // rectangular area into which object will be drawn  
+            [In] ref RECT lprcBounds); // rectangular area into which object will be drawn  
 
         // The OLE library CoTaskMemFree() function frees a block of task memory previously allocated through a call to the CoTaskMemAlloc or CoTaskMemRealloc function.
         [DllImport("ole32.dll", EntryPoint = "CoTaskMemFree")]

@@ -28,7 +28,7 @@ public class SetupAPI
         /// <summary>
         /// Reserved. Do not use.
         /// </summary>
-        public ulong Reserved;
+        public IntPtr Reserved;
     }
 
     /// <summary>
@@ -51,7 +51,7 @@ public class SetupAPI
         /// <summary>
         /// Reserved; do not use.
         /// </summary>
-        public int Reserved;
+        public IntPtr Reserved;
     }
 
     /// <summary>
@@ -235,7 +235,7 @@ public class SetupAPI
     /// </summary>
     [DllImport("setupapi.dll", SetLastError = true)]
     public static extern nint SetupDiGetClassDevs(
-    Guid lpGuid,
+    ref Guid lpGuid,
     nint Enumerator,
     nint hwndParent,
     ClassDevsFlags Flags
@@ -295,8 +295,7 @@ public class SetupAPI
     );
 
     /// <summary>
-    /// SPDRP_UI_NUMBER_DESC_FORMAT and SPDRP_DEVICE_POWER_DATA both have the value 0x1E, so
-    /// converting 0x1E to a name returns either one.
+    /// The SPDRP_ codes of the device registry properties.
     /// </summary>
     public enum RegPropertyType
     {
@@ -419,7 +418,7 @@ public class SetupAPI
         /// <summary>
         /// A REG_SZ corresponding to an alternative format for the UINumber that can be formatted as a printable string.  This alternative format is for WMI and WMI can also use SPDRP_UI_NUMBER. 
         /// </summary>
-        SPDRP_UI_NUMBER_DESC_FORMAT = 0x1E,
+        SPDRP_UI_NUMBER_DESC_FORMAT = 0x1D,
         /// <summary>
         /// Used with ERROR_INVALID_REG_PROPERTY to send a CM_POWER_DATA structure. Microsoft recommends using IOCTL_GET_SYS_BUTTON_EVENT to obtain system power information relating to the power button state. 
         /// </summary>
