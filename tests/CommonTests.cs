@@ -18,6 +18,11 @@ namespace RALDATIA.Tests
         public List<string> Tags { get; set; }
     }
 
+    public class WithoutParameterlessConstructor
+    {
+        public WithoutParameterlessConstructor(int value) { }
+    }
+
     [Flags]
     public enum Levels
     {
@@ -48,6 +53,15 @@ namespace RALDATIA.Tests
             again.Start();
             ThreadFactory.StopAllThreads();
             Assert.False(again.IsAlive);
+
+            // An action that itself waits on its thread still ends at the first Stop.
+            var waiting = ThreadFactory.CreateActionThread("CommonTests.Waiting", w => w.WaitOne(1000), 1);
+            waiting.Start();
+            Thread.Sleep(100);
+            var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+            waiting.Stop();
+            Assert.False(waiting.IsAlive);
+            Assert.InRange(stopwatch.ElapsedMilliseconds, 0, 3000);
         }
 
         [Fact]
@@ -123,6 +137,10 @@ namespace RALDATIA.Tests
             Assert.Equal("Ä & <b>", SerializeEx<SerializedItem>.Deserialize(plain).Name);
 
             Assert.Contains("encoding=\"utf-16\"", SerializeEx<SerializedItem>.Serialize(item, new XmlSerialInfo(false, Encoding.Unicode)));
+
+            // A type that cannot be serialized gives the serializer's own error.
+            var error = Assert.Throws<InvalidOperationException>(() => SerializeEx<WithoutParameterlessConstructor>.Serialize(new WithoutParameterlessConstructor(1)));
+            Assert.Contains("parameterless constructor", error.Message);
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace RALDATIA.Common
         {
             try
             {
-                var ping = new Ping();
+                using var ping = new Ping();
                 var data = new byte[32];
                 // The ping uses TTL 3 and the don't-fragment flag, so hosts more than three hops
                 // away do not answer.

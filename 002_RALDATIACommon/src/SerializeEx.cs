@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -37,6 +38,8 @@ namespace RALDATIA.Common
     /// </summary>
     public static class SerializeEx<T>
     {
+        private static readonly ConcurrentDictionary<string, XmlSerializer> _rootSerializers = new ConcurrentDictionary<string, XmlSerializer>();
+
         /// <summary>
         ///     Serializes the specified object.
         /// </summary>
@@ -129,15 +132,16 @@ namespace RALDATIA.Common
         {
             try
             {
-                // Any construction error results in null, so callers then fail with a
-                // NullReferenceException instead of the original error.
-                return string.IsNullOrEmpty(rootAttribute) ? new XmlSerializer(typeof(T)) : new XmlSerializer(typeof(T), new XmlRootAttribute(rootAttribute));
+                // A serializer with a root attribute is built once per root and kept, because each
+                // new one generates and loads its own assembly.
+                return string.IsNullOrEmpty(rootAttribute) ? new XmlSerializer(typeof(T)) : _rootSerializers.GetOrAdd(rootAttribute, root => new XmlSerializer(typeof(T), new XmlRootAttribute(root)));
             }
             catch
             {
+                // A construction error, such as a type that cannot be serialized, reaches the
+                // caller with its cause.
+                throw;
             }
-
-            return null;
         }
     }
 }

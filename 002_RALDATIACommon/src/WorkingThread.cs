@@ -11,7 +11,7 @@ namespace RALDATIA.Common
     public class WorkingThread
     {
         private readonly Action<WorkingThread> _actionMethod;
-        private readonly AutoResetEvent _exitEvent;
+        private readonly ManualResetEvent _exitEvent;
         private readonly Thread _thread;
         private readonly ParameterizedThreadStart _threadMethod;
 
@@ -49,7 +49,7 @@ namespace RALDATIA.Common
         internal WorkingThread(string name, ParameterizedThreadStart threadMethod, int timeout)
         {
             _timeout = timeout;
-            _exitEvent = new AutoResetEvent(false);
+            _exitEvent = new ManualResetEvent(false);
             _threadMethod = threadMethod;
             // The thread is created but not started; callers must call Start.
             _thread = new Thread(ExecuteThread)
@@ -67,7 +67,7 @@ namespace RALDATIA.Common
         internal WorkingThread(string name, Action<WorkingThread> actionMethod, int timeout)
         {
             _timeout = timeout;
-            _exitEvent = new AutoResetEvent(false);
+            _exitEvent = new ManualResetEvent(false);
             // Action threads call the action repeatedly until the exit event is set, with a pause
             // of _timeout between calls.
             _thread = new Thread(ExecuteActionThread)
@@ -248,8 +248,8 @@ namespace RALDATIA.Common
         /// </summary>
         private void StopWorkingThread()
         {
-            // AutoResetEvent stays set until one wait consumes it, so the loop sees the signal
-            // even if it is currently inside the action.
+            // The event stays set once signalled, so the loop sees the signal even if the action
+            // itself waited on it.
             _exitEvent.Set();
 
             var delay = new Delay();
