@@ -5,6 +5,8 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using RALDATIA.Diagnostics;
 using Xunit;
 
@@ -24,6 +26,14 @@ namespace RALDATIA.Tests
         public string Text { get; set; } = "t";
         public List<string> Names { get; set; } = new List<string> { "n1", "n2" };
         public TracedItem Inner { get; set; }
+    }
+
+    public class TracedNode
+    {
+        public string Name { get; set; }
+        public TracedNode Parent { get; set; }
+        public string this[int index] => Name;
+        public string WriteOnly { set { } }
     }
 
     public class DiagnosticsTests
@@ -70,6 +80,14 @@ namespace RALDATIA.Tests
             Assert.Throws<FormatException>(() => Logger.GetLogger("9lives"));
             Assert.Throws<FormatException>(() => Logger.GetLogger("a..b"));
             Assert.Same(Logger.GetLogger("Tests.Named_1"), Logger.GetLogger("Tests.Named_1"));
+
+            // GetLogger() called by the class Worker of an assembly whose name begins with a digit.
+            var worker = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("1Tool"), AssemblyBuilderAccess.Run)
+                .DefineDynamicModule("1Tool").DefineType("Worker", TypeAttributes.Public);
+            var il = worker.DefineMethod("GetLogger", MethodAttributes.Public | MethodAttributes.Static, typeof(Logger), Type.EmptyTypes).GetILGenerator();
+            il.Emit(OpCodes.Call, typeof(Logger).GetMethod("GetLogger", Type.EmptyTypes));
+            il.Emit(OpCodes.Ret);
+            Assert.Same(Logger.GetLogger("Tool.Worker"), worker.CreateType().GetMethod("GetLogger").Invoke(null, null));
         }
 
         [Fact]
@@ -118,6 +136,8 @@ namespace RALDATIA.Tests
                 logger.Info("first line\r\n\r\nsecond line");
                 logger.Error("failed");
                 logger.Info("");
+                log4net.LogManager.GetLogger("Tests.TraceLog").InfoFormat("formatted {0}", 42);
+                logger.Error(new InvalidOperationException("broken"), "While saving");
 
                 lock (listener.Lines)
                 {
@@ -125,6 +145,9 @@ namespace RALDATIA.Tests
                     Assert.Contains("INFO:  second line", listener.Lines);
                     Assert.Contains("ERROR: failed", listener.Lines);
                     Assert.DoesNotContain("INFO:  ", listener.Lines);
+                    Assert.Contains("INFO:  formatted 42", listener.Lines);
+                    Assert.Contains("ERROR: While saving: broken", listener.Lines);
+                    Assert.Contains("ERROR: System.InvalidOperationException: broken", listener.Lines);
                 }
             }
             finally
@@ -144,6 +167,14 @@ namespace RALDATIA.Tests
             Assert.Equal("[  ]" + Environment.NewLine, Tracing.TraceString("  "));
             Assert.Equal("[DBNull]" + Environment.NewLine, Tracing.TraceString((object)DBNull.Value));
             Assert.Equal(" - key:[value]" + Environment.NewLine, Tracing.TraceString(new Hashtable { { "key", "value" } }));
+            Assert.Equal(" - json:[{\"a\":1}]" + Environment.NewLine, Tracing.TraceString(new Hashtable { { "json", "{\"a\":1}" } }));
+
+            // Numbers are written; an indexer and a write-only property are passed over, and so is
+            // a back reference to an object already being traced.
+            Assert.Equal("1" + Environment.NewLine + "2" + Environment.NewLine, Tracing.TraceString(new List<int> { 1, 2 }));
+            var parent = new TracedNode { Name = "parent" };
+            parent.Parent = new TracedNode { Name = "child", Parent = parent };
+            Assert.Equal(new[] { "Name=parent", "Parent{ }", "Name=child", "Parent{ }", "" }, Tracing.TraceString(parent).Replace("\r", "").Split('\n'));
 
             Assert.Equal("abcd...", Tracing.TraceString("abcdefghij", 7));
             Assert.Equal("ab   ", Tracing.TraceString(" ab ", 5));

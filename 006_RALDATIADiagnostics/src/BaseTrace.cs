@@ -38,6 +38,8 @@ namespace RALDATIA.Diagnostics
             }
             // Ajoute le listener par défaut (pour l'envoi des logs dans VisualStudio)
             Trace.Listeners.Add(new DefaultTraceListener());
+            // The viewer's listener is gone, so DebugView is no longer active.
+            IsActive = false;
         }
         /// <summary>
         /// Efface tous les listeners

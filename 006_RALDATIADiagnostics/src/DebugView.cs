@@ -77,8 +77,7 @@ namespace RALDATIA.Diagnostics
                 }
             }
 
-            // Stays false, or keeps its earlier value, when a debugger is attached or the stream
-            // could not be built.
+            // Stays false when a debugger is attached or the stream could not be built.
             return IsActive;
         }
         /// <summary>

@@ -338,13 +338,14 @@ namespace RALDATIA.Diagnostics
                 // Replace invalid char by _
                 if (!Regex.IsMatch(loggerName, LOGGER_NAME_PATTERN))
                 {
-                    // The bracket makes this a single character class, so only characters outside
-                    // it become "_".
-                    loggerName = Regex.Replace(loggerName, "[^^[A-Za-z][A-Za-z0-9_]*(\\.[A-Za-z][A-Za-z0-9_]*)*$]", "_");
+                    // A letter outside A-Z becomes "_"; then what begins a name part without a
+                    // letter (a digit, "_" or a dot) is removed, so "1Tool.Worker" becomes "Tool.Worker".
+                    loggerName = Regex.Replace(loggerName, "[^A-Za-z0-9_.]", "_");
+                    loggerName = Regex.Replace(loggerName, "(?<=^|\\.)[^A-Za-z]+", "");
                 }
             }
 
-            // May still throw if the cleaned name is empty or starts with a digit or dot.
+            // May still throw if the cleaned name is empty or ends with a dot.
             return GetLogger(loggerName);
         }
 

@@ -17,8 +17,13 @@ namespace RALDATIA.Diagnostics
         /// </summary>
         protected override void Append(LoggingEvent loggingEvent)
         {
-            // Non-string message objects are silently dropped.
-            string renderedMessage = loggingEvent.MessageObject as string;
+            // The message rendered as text, whatever its object (a format call gives no string).
+            string renderedMessage = loggingEvent.RenderedMessage;
+            // An exception follows the message with its details and stack trace.
+            if (loggingEvent.ExceptionObject != null)
+            {
+                renderedMessage += Environment.NewLine + loggingEvent.GetExceptionString();
+            }
             if (renderedMessage != null)
             {
                 // Blank lines vanish and "\r\n" yields no empty entry.

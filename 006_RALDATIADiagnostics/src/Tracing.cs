@@ -33,7 +33,7 @@ namespace RALDATIA.Diagnostics
 
         #region TraceString
 
-        private static void TraceString(System.Text.StringBuilder sb, object obj, int level = 0)
+        private static void TraceString(System.Text.StringBuilder sb, object obj, int level = 0, List<object> parents = null)
         {
             // Two spaces per nesting level.
             string blanks = new string(' ', level * 2);
@@ -62,6 +62,11 @@ namespace RALDATIA.Diagnostics
                     sb.AppendLine(blanks + str);
                 }
             }
+            else if (obj.GetType().IsPrimitive || obj is decimal)
+            {
+                // Numbers and other simple values have no members to list, so their text is written.
+                sb.AppendLine(blanks + obj);
+            }
             else if (obj is IEnumerable enumerable)
             {
                 // Strings are caught above, so they are never enumerated char by char.
@@ -69,13 +74,13 @@ namespace RALDATIA.Diagnostics
                 {
                     if (item is IEnumerable && !(item is string))
                     {
-                        TraceString(sb, item, level + 1);
+                        TraceString(sb, item, level + 1, parents);
                     }
                     else
                     {
                         // Scalars in a collection stay at the collection's level; only nested
                         // collections indent.
-                        TraceString(sb, item, level);
+                        TraceString(sb, item, level, parents);
                     }
                 }
             }
@@ -90,14 +95,23 @@ namespace RALDATIA.Diagnostics
             }
             else
             {
-                // Only public instance members; indexed properties would throw on GetValue with
-                // null index.
+                // An object that is already being traced further up (a back reference, such as a
+                // child's parent) is not traced again, so the recursion ends.
+                parents = parents ?? new List<object>();
+                if (parents.Exists(parent => ReferenceEquals(parent, obj)))
+                {
+                    return;
+                }
+                parents.Add(obj);
+
+                // Only public instance members; indexed and write-only properties are left out,
+                // because GetValue would throw on them.
                 MemberInfo[] members = obj.GetType().GetMembers(BindingFlags.Instance | BindingFlags.Public);
 
                 foreach (MemberInfo member in members)
                 {
                     FieldInfo fieldInfo = member as FieldInfo;
-                    PropertyInfo propertyInfo = member as PropertyInfo;
+                    PropertyInfo propertyInfo = member is PropertyInfo property && property.CanRead && property.GetIndexParameters().Length == 0 ? property : null;
 
                     if (fieldInfo != null || propertyInfo != null)
                     {
@@ -114,7 +128,7 @@ namespace RALDATIA.Diagnostics
                 foreach (MemberInfo member in members)
                 {
                     FieldInfo fieldInfo = member as FieldInfo;
-                    PropertyInfo propertyInfo = member as PropertyInfo;
+                    PropertyInfo propertyInfo = member is PropertyInfo property && property.CanRead && property.GetIndexParameters().Length == 0 ? property : null;
 
                     if (fieldInfo != null || propertyInfo != null)
                     {
@@ -123,12 +137,11 @@ namespace RALDATIA.Diagnostics
                         {
                             object memberValue = fieldInfo != null ? fieldInfo.GetValue(obj) : propertyInfo.GetValue(obj, null);
                             sb.AppendLine(typeof(IEnumerable).IsAssignableFrom(memberType) ? member.Name + "..." : member.Name + "{ }");
-                            // Recursion has no cycle guard; an object graph referring back to
-                            // itself recurses without end.
-                            TraceString(sb, memberValue, level + 1);
+                            TraceString(sb, memberValue, level + 1, parents);
                         }
                     }
                 }
+                parents.RemoveAt(parents.Count - 1);
             }
         }
 
@@ -201,9 +214,8 @@ namespace RALDATIA.Diagnostics
             var iTableEnumerator = objectTable.GetEnumerator();
             while (iTableEnumerator.MoveNext())
             {
-                // Concatenated into the format string, so braces in keys or values make
-                // string.Format throw.
-                sb.AppendLine(string.Format(" - " + iTableEnumerator.Key?.ToString() + ":[" + iTableEnumerator.Value?.ToString() + "]"));
+                // Keys and values are arguments, so braces in them are written as they are.
+                sb.AppendLine(string.Format(" - {0}:[{1}]", iTableEnumerator.Key, iTableEnumerator.Value));
             }
             return sb.ToString();
         }
