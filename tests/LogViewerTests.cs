@@ -223,7 +223,8 @@ namespace RALDATIA.Tests
             Assert.StartsWith("System.IO.IOException: Disk full", error.Exception);
             Assert.Equal(new[] { "OrderService.Worker", "Run", "Worker.cs", "21" },
                 new[] { error.ClassName, error.MethodName, error.FileName, error.LineNumber });
-            Assert.Equal(new FileInfo(fileName).Length, logFile.Position);
+            // Read up to the end of the last event, before its line break.
+            Assert.Equal(new FileInfo(fileName).Length - 1, logFile.Position);
 
             // A second load reads only what was appended since.
             var lines = File.ReadAllLines(fileName);
@@ -237,6 +238,12 @@ namespace RALDATIA.Tests
             logFile.Load(fileName);
             Assert.Equal(7, logFile.LogItems.Count);
             Assert.Equal("Worker started with 2 threads", logFile.LogItems[6].Message);
+
+            // The event that was cut off is read once it is whole.
+            File.AppendAllText(fileName, lines[3].Substring(80) + "\n");
+            logFile.Load(fileName);
+            Assert.Equal(8, logFile.LogItems.Count);
+            Assert.Equal("Disk almost full", logFile.LogItems[7].Message);
 
             Assert.Empty(LogFile.FromFile(fileName + ".missing").LogItems);
         }

@@ -84,12 +84,15 @@ namespace LogViewer
                     // use statement to ensure that the stream reader is disposed independently of which outcome occurs
                     using (StreamReader sr = new StreamReader(fs, Encoding.Default))
                     {
+                        string text = sr.ReadToEnd();
+                        // Only the complete events are parsed. The read position is stored at the end
+                        // of the last one, so the next Load parses output appended since then, and an
+                        // event cut off mid-write is read again once it is whole.
+                        int end = text.LastIndexOf("</log4net:event>", StringComparison.Ordinal);
+                        end = end < 0 ? 0 : end + "</log4net:event>".Length;
                         // ReSharper disable once UseStringInterpolation
-                        string xml = String.Format("<root>{0}</root>", sr.ReadToEnd());
-                        // The read position is stored after the whole tail was read, so the next
-                        // Load only parses output appended since then; an event cut off mid-write
-                        // is lost, because this position is already past it.
-                        Position = fs.Position;
+                        string xml = String.Format("<root>{0}</root>", text.Substring(0, end));
+                        Position = fs.Position - sr.CurrentEncoding.GetByteCount(text.Substring(end));
 
                         // A parse error stops reading at the first bad node, but items already
                         // added stay in LogItems and Position has already moved on.

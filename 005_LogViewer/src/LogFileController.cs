@@ -132,6 +132,8 @@ namespace LogViewer
             }
 
             _fileWatcher.EnableRaisingEvents = false;
+            // A change seen just before closing loads nothing after it.
+            _watcherTimer.Stop();
             LogFileName = null;
             // Subscribers get null to show that no file is open.
             LogFileModified?.Invoke(this, null);
@@ -190,7 +192,7 @@ namespace LogViewer
             if (!string.IsNullOrEmpty(searchString))
             {
                 searchString = searchString.ToLower();
-                string result = logItem.Array.FirstOrDefault(i => i.ToLower().Contains(searchString));
+                string result = logItem.Array.FirstOrDefault(i => i != null && i.ToLower().Contains(searchString));
                 if (result == null)
                 {
                     visible = false;
