@@ -79,15 +79,16 @@ namespace RALDATIA.WinForm
             }
 
             // A terminating error is never offered Cancel, because the process ends anyway. It
-            // goes to the else branch and only shows the message.
-            if (!e.IsTerminating && MsgBox.ErrorOkCancel(eMessage) == DialogResult.Cancel)
+            // goes to the else branch and only shows the message. With messages disabled, no
+            // dialog is shown.
+            if (!e.IsTerminating && DisplayMessages && MsgBox.ErrorOkCancel(eMessage) == DialogResult.Cancel)
             {
                 _logger.Fatal(eMessage + "\nUser cancel the application.");
                 Application.Exit();
             }
             else
             {
-                if (DisplayMessages)
+                if (DisplayMessages && e.IsTerminating)
                     MsgBox.Error(eMessage, true);
             }
         }
