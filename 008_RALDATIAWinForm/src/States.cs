@@ -27,9 +27,11 @@ namespace RALDATIA.WinForm
         /// <param name="form"></param>
         public States(Form form)
         {
-            // The location is clamped using the form's current size at capture.
-            Location = InsideWorkingArea(form, form.Location);
-            Size = form.Size;
+            // A maximized or minimized form keeps its normal bounds. The location is clamped
+            // using the form's current size at capture.
+            var bounds = form.WindowState == FormWindowState.Normal ? form.Bounds : form.RestoreBounds;
+            Location = InsideWorkingArea(form, bounds.Location);
+            Size = bounds.Size;
             WindowState = form.WindowState;
         }
 
