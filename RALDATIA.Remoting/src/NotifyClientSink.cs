@@ -212,7 +212,7 @@ namespace RALDATIA.Remoting
                 if (client.Key == Guid.Empty)
                 {
                     T.WriteLine($"Client removed {clientID:D}");
-                    handler = (EventHandler) Delegate.Remove(handler, (EventHandler) del);
+                    handler = (EventHandler) Delegate.Remove(handler, del);
                     continue;
                 }
 
@@ -223,14 +223,14 @@ namespace RALDATIA.Remoting
                     }
                     catch (SocketException ex)
                     {
-                        handler = (EventHandler) Delegate.Remove(handler, (EventHandler) del);
+                        handler = (EventHandler) Delegate.Remove(handler, del);
                         _clients[client.Key] = null;
                         Disconnected(client.Key, ex);
 
                     }
                     catch (RemotingException ex)
                     {
-                        handler = (EventHandler)Delegate.Remove(handler, (EventHandler)del);
+                        handler = (EventHandler)Delegate.Remove(handler, del);
                         _clients[client.Key] = null;
                         Disconnected(client.Key, ex);
                     }

@@ -17,7 +17,7 @@ namespace RALDATIA.Remoting
         private IPAddress _ipAddress;
         private int _port;
         private bool? _state;
-        public bool State => _state != null && (bool) _state;
+        public bool State => _state == true;
 
         public RemoteConnectionState(string hostName, int port)
         {
@@ -61,10 +61,10 @@ namespace RALDATIA.Remoting
 
         public event EventHandler<bool> RemoteConnectionStateChanged;
 
-        private void RemoteConnectionThread(WorkingThread workingTread)
+        private void RemoteConnectionThread(WorkingThread workingThread)
         {
             var state = IsAvailable();
-            if (_state == null || (bool) _state != state)
+            if (_state != state)
             {
                 _state = state;
                 RemoteConnectionStateChanged?.Invoke(this, State);

@@ -22,11 +22,10 @@ namespace RALDATIA.Remoting
         {
             _channel = channel;
 
-            // I. Channel Registration and sink created
+            // Channel Registration and sink created
             try
             {
-                var port = _channel.Port;
-                RemoteChannel.RegisterTcpChannel(_channel.Name, port);
+                RemoteChannel.RegisterTcpChannel(_channel.Name, _channel.Port);
                 ClientSink.SinkCreated += OnSinkCreated;
             }
             catch (Exception ex)
@@ -47,10 +46,8 @@ namespace RALDATIA.Remoting
 
         private void OnSinkCreated(object sender, EventArgs e)
         {
-            if (sender is T)
+            if (sender is T remoteConnect)
             {
-                var remoteConnect = (T) sender;
-
                 Sink = remoteConnect;
                 Sink.ClientConnect += OnClientConnect;
                 remoteConnect.ClientDisconnect += OnClientDisconnect;
