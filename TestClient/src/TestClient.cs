@@ -38,7 +38,7 @@ namespace TestClient
 				{
 					Console.WriteLine("Test client started, press any key to close");
 
-					testClient.Initialize((IChannel)new CHANNEL());
+					testClient.Initialize(new CHANNEL());
 					testClient.Start();
 
 					// Start may return before connecting; a later connect is still reported
@@ -88,7 +88,7 @@ namespace TestClient
 		public void Initialize(IChannel channel)
 		{
 			// A null channel falls back to a new CHANNEL.
-			_remoteConnector = new RemoteConnector<ITestInterface>(channel ?? (IChannel)new CHANNEL());
+			_remoteConnector = new RemoteConnector<ITestInterface>(channel ?? new CHANNEL());
 			_remoteConnector.Callback += OnRemoteCallback;
 			_remoteConnector.RemoteStateChanged += OnRemoteStateChanged;
 		}
