@@ -29,7 +29,7 @@ namespace RALDATIA.Diagnostics
         /// <returns>Retourne true si l'application DebugView est démarrée</returns>
         public static bool IsStarted
         {
-            get { return (User32.FindWindow(DEBUGVIEW_CLASSNAME, null) != IntPtr.Zero) ? true : false; }
+            get { return User32.FindWindow(DEBUGVIEW_CLASSNAME, null) != IntPtr.Zero; }
         }
 
         #endregion

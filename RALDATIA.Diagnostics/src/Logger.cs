@@ -271,7 +271,7 @@ namespace RALDATIA.Diagnostics
             string processName = Assembly.GetEntryAssembly()?.GetName().Name;
 
             // Add file appender
-            AddFileAppender(Path.Combine(@Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), processName, fileName), "All");
+            AddFileAppender(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), processName, fileName), "All");
         }
 
         /// <summary>
@@ -477,7 +477,7 @@ namespace RALDATIA.Diagnostics
             string appenderName = Path.GetFileNameWithoutExtension(fileName);
 
             // Test wether it is a windows or windows web appli
-            Assembly Application = Assembly.GetEntryAssembly();
+            Assembly entryAssembly = Assembly.GetEntryAssembly();
 
             // Get default hierarchy
             var hierarchy = (Hierarchy)LogManager.GetRepository();
@@ -494,9 +494,9 @@ namespace RALDATIA.Diagnostics
             Level newLevel = String2Level(level);
 
             // GetEntryAssembly can be null in hosted code, in which case Location below throws.
-            System.Diagnostics.Trace.Assert(!string.IsNullOrEmpty(Application.Location));
+            System.Diagnostics.Trace.Assert(!string.IsNullOrEmpty(entryAssembly.Location));
             // The file version is written into each file header.
-            string productVersion = FileVersionInfo.GetVersionInfo(Application.Location).FileVersion;
+            string productVersion = FileVersionInfo.GetVersionInfo(entryAssembly.Location).FileVersion;
             DateTime pStartTimeUtc = DateTime.UtcNow;
             // Define pattern log file
             var cXmlLayout = new XmlLayout(false)

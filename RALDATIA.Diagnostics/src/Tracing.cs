@@ -24,8 +24,7 @@ namespace RALDATIA.Diagnostics
                 StackFrame stackFrame = new StackTrace(true).GetFrame(2);
                 string className = stackFrame?.GetMethod()?.DeclaringType?.Name ?? "ClassName";
                 string methodName = stackFrame?.GetMethod()?.Name ?? "MethodName";
-                string callingMethodName = $"{className}::{methodName}";
-                return callingMethodName;
+                return $"{className}::{methodName}";
             }
         }
 
