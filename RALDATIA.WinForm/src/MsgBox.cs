@@ -106,11 +106,11 @@ namespace RALDATIA.WinForm
                 }));
 
             // A null owner passes IntPtr.Zero as the handle.
-            CenterWindow Center = new CenterWindow(owner?.Handle ?? IntPtr.Zero, timeout);
+            CenterWindow center = new CenterWindow(owner?.Handle ?? IntPtr.Zero, timeout);
 
             DialogResult dialogResult = ShowDialog(owner, text, caption, buttons, icon, defaultButton);
 
-            Center.Dispose();
+            center.Dispose();
 
             return dialogResult;
         }
@@ -197,9 +197,9 @@ namespace RALDATIA.WinForm
         public static void Show(String message, uint timeout, bool wait = true)
         {
             MessageDisplayed?.Invoke(null, EventArgs.Empty);
-            CenterWindow Center = new CenterWindow(IntPtr.Zero, timeout);
+            CenterWindow center = new CenterWindow(IntPtr.Zero, timeout);
             ThreadMessageBox(null, wait, timeout, message, CaptionInfo, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-            Center.Dispose();
+            center.Dispose();
         }
         public static void Show(IWin32Window owner, String message, uint timeout, bool wait = true)
         {
