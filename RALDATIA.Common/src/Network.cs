@@ -20,9 +20,8 @@ namespace RALDATIA.Common
         {
             try
             {
-                IPAddress ipAddresses;
                 // TryParse accepts only literal addresses; host names return false.
-                return !string.IsNullOrEmpty(networkAddress) && IPAddress.TryParse(networkAddress, out ipAddresses);
+                return !string.IsNullOrEmpty(networkAddress) && IPAddress.TryParse(networkAddress, out _);
             }
             catch
             {
