@@ -209,8 +209,8 @@ public class MicroSIPWindowManager
                 User32.GetWindowRect(GetRelativeWindowHwnd(), ref relativeRc);
                 bool needChangePosition = winState.X != rc.Location.x - relativeRc.left || winState.Y != rc.Location.y - relativeRc.top || winState.Width != rc.Width || winState.Height != rc.Height;
 
-                // winState still holds the old Window when line 234 ran, so the foreground check
-                // uses the handle from the previous state.
+                // winState still holds the old Window when SetRemoteWindowPos ran above, so the
+                // foreground check uses the handle from the previous state.
                 bool isForegroundWindow = winState.Window is not null && User32.GetForegroundWindow() == winState.Window.VideoHwnd;
 
                 if (needChangePosition || !isForegroundWindow)

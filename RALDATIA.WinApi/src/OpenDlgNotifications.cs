@@ -13,11 +13,11 @@ namespace RALDATIA.WINAPI
         /// <summary>
         /// Each code counts down from CDN_INITDONE, so CDN_SELCHANGE is one below CDN_FIRST.
         /// </summary>
-        CDN_SELCHANGE = (UInt32)(CDN_INITDONE-1),
-        CDN_FOLDERCHANGE = (UInt32)(CDN_INITDONE-2) ,
-        CDN_SHAREVIOLATION = (UInt32)(CDN_INITDONE-3) ,
-        CDN_HELP = (UInt32)(CDN_INITDONE-4) ,
-        CDN_FILEOK = (UInt32)(CDN_INITDONE-5) ,
-        CDN_TYPECHANGE = (UInt32)(CDN_INITDONE-6) 
+        CDN_SELCHANGE = CDN_INITDONE - 1,
+        CDN_FOLDERCHANGE = CDN_INITDONE - 2,
+        CDN_SHAREVIOLATION = CDN_INITDONE - 3,
+        CDN_HELP = CDN_INITDONE - 4,
+        CDN_FILEOK = CDN_INITDONE - 5,
+        CDN_TYPECHANGE = CDN_INITDONE - 6
     }
 }
